@@ -109,17 +109,20 @@ namespace MP2LanguageConverter
             {
                 if (args[1].ToUpper() == "PROCESS")
                 {
-                    // System.Timers.Timer raises Elapsed on a thread-pool thread, not on the UI
-                    // thread.
+                    // System.Timers.Timer raises Elapsed on a thread-pool thread. With the handle
+                    // made here, it passes its one Elapsed to the UI thread that owns the controls.
+                    CreateHandle();
                     m_timer = new System.Timers.Timer(10);
+                    m_timer.SynchronizingObject = this;
+                    m_timer.AutoReset = false;
                     m_timer.Enabled = true;
                     m_timer.Elapsed += new ElapsedEventHandler(autoprocessing);
                 }
             }
         }
         /// <summary>
-        /// The handler detaches itself first so that the repeating timer runs the conversion only
-        /// once, then waits two seconds before quitting.
+        /// The handler detaches itself first, runs the conversion, shows the log, then waits two
+        /// seconds before quitting.
         /// </summary>
         public void autoprocessing(object sender, ElapsedEventArgs e)
         {
@@ -130,6 +133,7 @@ namespace MP2LanguageConverter
                 m_timer.Elapsed -= new ElapsedEventHandler(autoprocessing);
             }
             ProcessFolder(textBoxInputFolder.Text, textBoxOutputFolder.Text);
+            Application.DoEvents();
             Thread.Sleep(2000);
             Application.Exit();
         }
@@ -848,8 +852,7 @@ namespace MP2LanguageConverter
             }
             catch (Exception ex)
             {
-                // Any failure, including one while writing the log, is shown in a message box. If
-                // that happens on the timer thread, the box comes from a non-UI thread.
+                // Any failure, including one while writing the log, is shown in a message box.
                 MessageBox.Show(ex.Message, "Error:");
             }
         }
