@@ -47,6 +47,11 @@ namespace MP2LanguageConverter
         {
             InitializeComponent();
 
+            // The log is restarted on each run, before its first line is written.
+            if (File.Exists(LOG_FILE))
+            {
+                File.Delete(LOG_FILE);
+            }
             textoutput("Mp2LanguageConverter");
 
             // The first argument is an optional settings file path. Quotes are stripped, and it is
@@ -60,12 +65,6 @@ namespace MP2LanguageConverter
                 }
             }
             textoutput("Using log file " + LOG_FILE);
-            // The log is restarted on each run, but the line above was written before the
-            // deletion, so it is lost.
-            if (File.Exists(LOG_FILE))
-            {
-                File.Delete(LOG_FILE);
-            }
 
             if (File.Exists(SETTING_FILE))
             {
@@ -386,6 +385,8 @@ namespace MP2LanguageConverter
                         string quote = line2;
                         //specialprocessing
                         quote = SpecialProcessing(quote, outname);
+                        // The text goes into a double-quoted attribute, so its quotes are escaped.
+                        quote = quote.Replace("\"", "&quot;");
                        
                         // A pending MP2STR key takes the Name attribute, and the original id is
                         // kept as an MP2STR comment above it so the mapping survives the

@@ -76,13 +76,15 @@ namespace MP2LanguageConverter.Tests
         {
             string output = Convert("<Language name=\"English\">\n  <Section name=\"old\">\n" +
                                     "    <!-- MP2KEY:Key text -->\n    <!-- MP2STR:Title -->\n" +
-                                    "    <String id=\"1\">Play</String>\n  </Section>\n</Language>\n", "True\nFalse\nFalse");
+                                    "    <String id=\"1\">Play</String>\n    <String id=\"2\">Say \"hi\"</String>\n" +
+                                    "  </Section>\n</Language>\n", "True\nFalse\nFalse");
 
             Assert.Equal("<Language>" + NL +
                          "    <Section Name=\"MyPlugin\">" + NL +
                          "    Key text" + NL +
                          "    <!-- MP2STR:1 -->" + NL +
                          "    <String Name=\"Title\" Text=\"Play\"/>" + NL +
+                         "    <String Name=\"2\" Text=\"Say &quot;hi&quot;\"/>" + NL +
                          "    </Section>" + NL +
                          "</Language>" + NL, output);
         }
