@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Runtime.InteropServices;
+using System.Threading;
 using System.Windows.Forms;
 using MP2LanguageConverter;
 using Xunit;
@@ -12,6 +14,20 @@ namespace MP2LanguageConverter.Tests
 {
     public class ConverterTests
     {
+        [DllImport("libX11")]
+        static extern IntPtr XOpenDisplay(IntPtr name);
+
+        /// <summary>
+        /// Windows Forms keeps a failed first connection to the display for the whole run, and under
+        /// Xvfb that first connection has been seen to fail now and then, so wait until the display
+        /// answers. The connection stays open, so the server does not reset before the forms connect.
+        /// </summary>
+        static ConverterTests()
+        {
+            for (int i = 0; i < 50 && XOpenDisplay(IntPtr.Zero) == IntPtr.Zero; i++)
+                Thread.Sleep(200);
+        }
+
         string folder = Path.Combine(Path.GetTempPath(), "mp2lc-" + Guid.NewGuid().ToString("N"));
         string NL = Environment.NewLine;
 
