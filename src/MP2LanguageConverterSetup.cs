@@ -86,7 +86,7 @@ namespace MP2LanguageConverter
                 {
                     // An unparsable number throws here, and a value outside the control range
                     // throws as well, both from the constructor.
-                    this.numericUpDownTabReplace.Value = (decimal)Convert.ToInt32(lines[3]);
+                    this.numericUpDownTabReplace.Value = Convert.ToInt32(lines[3]);
                 }
                 if (lines.Length > 4)
                 {
@@ -628,8 +628,7 @@ namespace MP2LanguageConverter
                 textoutput("Converting transifexreturnline");
                 // Per the comment above, the converter writes line breaks as this character, and
                 // it is turned into a literal \n below.
-                char c = Convert.ToChar(9166);
-                string transifexreturnline = c.ToString();
+                string transifexreturnline = Convert.ToChar(9166).ToString();
                 textoutput("Converting transifexreturnline=" + transifexreturnline);
                 
                 foreach (string linequote in lines)
