@@ -358,9 +358,9 @@ namespace MP2LanguageConverter
                     }
                     else if (line2.Contains("<String id=\""))
                     {
-                        // "<String id=\"" is 12 characters. For example, "<String
-                        // id=\"42\">Play</String>" leaves "42\">Play</String>", so outname becomes
-                        // "42" and the text becomes "Play".
+                        // "<String id=\"" is 12 characters. For example,
+                        // "<String id=\"42\">Play</String>" leaves "42\">Play</String>", so outname
+                        // becomes "42" and the text becomes "Play".
                         line2 = line2.Substring(12, line2.Length - 12);
                         int endquote = 0;
                         for (int i = 0; i < line2.Length; i++)
@@ -626,8 +626,8 @@ namespace MP2LanguageConverter
                 
                 
                 textoutput("Converting transifexreturnline");
-                // Per the comment above, the converter writes line breaks as this character, and
-                // it is turned into a literal \n below.
+                // Transifex writes line breaks as this character, and it is turned into a literal
+                // \n below.
                 string transifexreturnline = Convert.ToChar(9166).ToString();
                 textoutput("Converting transifexreturnline=" + transifexreturnline);
                 
@@ -824,8 +824,8 @@ namespace MP2LanguageConverter
                     {
                         text = lineout;
                         // Lines longer than 70 characters are wrapped at the last space between
-                        // index 69 and index 4, otherwise at 69. Continuation lines start with "+
-                        // ".
+                        // index 69 and index 4, otherwise at 69. Continuation lines start with
+                        // "+  ".
                         while (text.Length > 70)
                         {
                             int wrap = 69;
